@@ -55,5 +55,6 @@ public class ChooseNpcObj : MonoBehaviour
 
 	void OnClick()
 	{
+		GetComponentInParent<ChooseNpcPanel>().ClickObj(owner);
 	}
 }

@@ -11,10 +11,21 @@ public class ChooseNpcPanel : MonoBehaviour
 
 	public void OpenPanel ()
 	{
+		gameObject.SetActive(true);
+		time = 0;
+		GameControler.Instance.isStop = true;
+		heros = new List<NpcEntity>();
+		for (int i = 0; i < objs.Count; i++)
+		{
+			heros.Add(NpcEntity.NewHero());
+			objs[i].InitObj(heros[i]);
+		}
 	}
 
 	public void ClickObj (NpcEntity hero)
 	{
+		GameControler.Instance.playerGourp.AddHero(hero);
+		ClosePanel();
 	}
 
 	public void Quit ()

@@ -352,15 +352,16 @@ public class NPCUIobj : MonoBehaviour
         slider.value = Mathf.Clamp((float)_eventEntity.time / (float)_eventEntity.maxTime, 0f, 1f);
         if (_eventEntity.state == EventState.Event || _eventEntity.state == EventState.Recruit)
         {
-            // While time equals maxTime this runs on every refresh, so the particle animation can
-            // start again each time the card is refreshed at completion.
+            // While time equals maxTime this runs on every refresh; rewardShown lets the particle
+            // animation of a passed event start only once.
             if (_eventEntity.time == _eventEntity.maxTime)
             {
                 eventLabelLabel.text = _eventEntity.isPass ? "成功" : "失败";
                 eventLabelLabel.color = _eventEntity.isPass ? Color.green : Color.red;
 
-                if (_eventEntity.state == EventState.Event && _eventEntity.isPass)
+                if (_eventEntity.state == EventState.Event && _eventEntity.isPass && !_eventEntity.rewardShown)
                 {
+                    _eventEntity.rewardShown = true;
                     if (_eventEntity.config.rareGetPrestige[_eventEntity.eventRare] > 0)
                     {
                         int bufeffect = _eventEntity.config.effectPrestige;

@@ -41,8 +41,7 @@ public class RankPanel : MonoBehaviour
         {
             
             RankUIObj obj = null;
-            // Row objects are reused by index; if the list shrinks, the extra rows stay from the
-            // previous opening.
+            // Row objects are reused by index; rows beyond the list are hidden below.
             if(objs.Count > i)
             {
                 obj = objs[i];
@@ -52,7 +51,12 @@ public class RankPanel : MonoBehaviour
                 obj = Instantiate(rankObj, grid.transform).GetComponent<RankUIObj>();
                 objs.Add(obj);
             }
+            obj.gameObject.SetActive(true);
             obj.InitObj(i + 1, groups[i]);
+        }
+        for (int i = groups.Count; i < objs.Count; i++)
+        {
+            objs[i].gameObject.SetActive(false);
         }
         grid.Reposition();
     }
