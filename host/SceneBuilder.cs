@@ -82,7 +82,7 @@ public static class SceneBuilder
 
     static T New<T>(string name, Transform parent) where T : Component
     {
-        return (T)New(typeof(T), name, parent);
+        return (T)Make(typeof(T), name, parent);
     }
 
     static void Under(GameObject parent, params Component[] children)
@@ -95,42 +95,44 @@ public static class SceneBuilder
         gameObject.AddComponent<UILabel>().text = text;
     }
 
-    /// <summary>Fills the component's null public fields: components and objects as children, lists with several, curves as lines.</summary>
-    static T Fill<T>(T component) where T : Component
+    /// <summary>Fills the component's null public fields: objects and components as children, lists with several, curves as lines.</summary>
+    static T Fill<T>(T part)
     {
+        if (!(part is Component component)) return part;
         foreach (var field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             var type = field.FieldType;
             if (field.GetValue(component) != null || field.IsDefined(typeof(HideInInspector))) continue;
-            if (type == typeof(GameObject) || type == typeof(Transform))
+            if (IsPart(type))
             {
-                var child = new GameObject(field.Name);
-                child.transform.parent = component.transform;
-                field.SetValue(component, type == typeof(Transform) ? child.transform : (object)child);
-            }
-            else if (typeof(Component).IsAssignableFrom(type))
-            {
-                field.SetValue(component, Fill(New(type, field.Name, component.transform)));
+                field.SetValue(component, Fill(Make(type, field.Name, component.transform)));
             }
             else if (type == typeof(AnimationCurve))
             {
                 field.SetValue(component, AnimationCurve.Linear(0, 0, 1, 1));
             }
-            else if (type.IsGenericType && typeof(Component).IsAssignableFrom(type.GetGenericArguments()[0]))
+            else if (type.IsGenericType && IsPart(type.GetGenericArguments()[0]))
             {
                 var list = (IList)Activator.CreateInstance(type);
                 int count = listCounts.TryGetValue(field.Name, out var n) ? n : 5;
-                for (int i = 0; i < count; i++) list.Add(Fill(New(type.GetGenericArguments()[0], field.Name + i, component.transform)));
+                for (int i = 0; i < count; i++) list.Add(Fill(Make(type.GetGenericArguments()[0], field.Name + i, component.transform)));
                 field.SetValue(component, list);
             }
         }
-        return component;
+        return part;
     }
 
-    static Component New(Type type, string name, Transform parent)
+    static bool IsPart(Type type)
+    {
+        return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+    }
+
+    /// <summary>A new child object, or the component of the type on it.</summary>
+    static object Make(Type type, string name, Transform parent)
     {
         var gameObject = new GameObject(name);
         gameObject.transform.parent = parent;
-        return gameObject.AddComponent(type);
+        if (type == typeof(GameObject)) return gameObject;
+        return type == typeof(Transform) ? gameObject.transform : gameObject.AddComponent(type);
     }
 }

@@ -229,6 +229,7 @@ public class ScrollEventControler
         if (roll < 0.7f)
         {
             var hero = NpcEntity.NewHero();
+            hero.groupEntity = group;
             return new EventEntity(null, EventState.Recruit) { recruitHero = hero, eventLevel = hero._level, maxTime = 3 };
         }
         if (roll < 0.8f) return new EventEntity(null, EventState.Training) { maxTime = 5 };
