@@ -36,7 +36,7 @@ public static class Program
         switch (words[0])
         {
             case "step":
-                int frames = words.Length > 1 ? int.Parse(words[1]) : 1;
+                if (words.Length < 2 || !int.TryParse(words[1], out int frames)) frames = 1;
                 for (int i = 0; i < frames; i++) Run(() => Frame.Step(FrameTime));
                 return null;
             case "call":

@@ -52,7 +52,7 @@ public static class SceneBuilder
         var choose = Fill(New<ChooseNpcPanel>("ChooseNpcPanel", main.transform));
         Label(choose.gameObject, "选择一位英雄");
         main.guidPanel.guides.ForEach(guide => guide.gameObject.SetActive(false));
-        string[] guideTexts = { "点击背景推进时间", "打开设置", "把任务拖到英雄身上" };
+        string[] guideTexts = { "点击背景推进时间", "打开设置", "留意英雄的生命变化" };
         EventID[] guideEnds = { EventID.ClickTimeRun, EventID.OpenSettingPanel, EventID.HeroHpDownShow };
         for (int i = 0; i < main.guidPanel.guides.Count; i++)
         {

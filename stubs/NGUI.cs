@@ -70,7 +70,7 @@ public abstract class UITweener : MonoBehaviour
 
     public void PlayForward() { playing = true; }
 
-    void Update()
+    protected void Update()
     {
         if (!playing) return;
         factor = duration > 0 ? Mathf.Clamp01(factor + Time.deltaTime / duration) : 1;

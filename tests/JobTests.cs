@@ -106,7 +106,7 @@ public class JobTests : GameTest
         Assert.Equal(new ulong[] { 40, 2, 0, 0, 0 }, hero.fames);
         Assert.Equal("讨伐山贼", hero.maxEventName);
         Assert.Equal("1/1", hero.passEventCount + "/" + hero.eventCount);
-        Assert.Equal("2/5", main.levelSliderLabel.text);
+        Assert.Equal("40/200", main.levelSliderLabel.text);
 
         game.isStop = true;
         Frames(25);
@@ -269,7 +269,7 @@ public class JobTests : GameTest
     public void LevelUp_FollowsFame_AndLevelTenOpensTheVictoryPanel()
     {
         NewRun();
-        group.fames[0] = 40;
+        group.fames[0] = 200;
         Steps(1);
         Assert.Equal(3, group.groupLevel);
         Assert.Equal(new List<int> { 370, 370 }, group.recordTime);
@@ -278,7 +278,7 @@ public class JobTests : GameTest
         Assert.False(main.gamePassedPanel.gameObject.activeSelf);
 
         group.groupLevel = 9;
-        group.fames[4] = 3;
+        group.fames[4] = 10;
         Steps(1);
         Assert.Equal(10, group.groupLevel);
         Assert.True(main.gamePassedPanel.gameObject.activeSelf);
