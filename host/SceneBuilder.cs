@@ -74,6 +74,7 @@ public static class SceneBuilder
         Label(start.continuGameBtn, "继续游戏");
         Label(start.messageObj, "已有存档，开始新游戏会覆盖它，确定吗？");
         Label(start.authorObj, "作者信息");
+        Label(start.rankPanel.gameObject, "排行榜");
         foreach (var panel in new GameObject[] { start.rankPanel.gameObject, start.messageObj, start.authorObj }) panel.SetActive(false);
 
         Fill(New<RandomMoveControler>("RandomMoveControler", root.transform));
