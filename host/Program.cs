@@ -50,7 +50,7 @@ public static class Program
                 return Run(() => At(1).SendMessage("OnClick"));
             case "drag":
                 var item = At(1)?.GetComponent<UIDragDropItem>();
-                if (item == null || At(2) == null) return "usage: drag #CARD #TARGET, a card or the dismiss item onto a hero card";
+                if (item == null || (words.Length > 2 && At(2) == null)) return "usage: drag #CARD [#TARGET], a card or the dismiss item onto a hero card, or onto nothing";
                 return Run(() => item.DragOnto(At(2)));
             case "name":
                 var input = UnityEngine.Object.FindObjectOfType<UIInput>();
@@ -60,7 +60,7 @@ public static class Program
             case "show":
                 return null;
             default:
-                return "commands: step [N], call TYPE METHOD, click #N, drag #N #M, name TEXT, show, quit";
+                return "commands: step [N], call TYPE METHOD, click #N, drag #N [#M], name TEXT, show, quit";
         }
     }
 

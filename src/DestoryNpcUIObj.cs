@@ -18,7 +18,7 @@ public class DestoryNpcUIObj : UIDragDropItem
 	protected override void OnDragDropRelease (GameObject surface)
 	{
 		base.OnDragDropRelease(surface);
-		NPCUIobj npcUi = surface.GetComponent<NPCUIobj>();
+		NPCUIobj npcUi = surface != null ? surface.GetComponent<NPCUIobj>() : null;
 		transform.parent = oldp;
 		transform.localPosition = oldVec3;
 		PowerGroupEntity gourp = GameControler.Instance.playerGourp;

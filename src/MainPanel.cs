@@ -215,7 +215,9 @@ public class MainPanel : UIPanelDecorator
         {
 			levelSliderValue = useFloat;
 			levelSliderLabel.text = config.levelup > 0 ? powerGroupEntity.fames[config.effectPrestige] + "/" + config.levelup : "MAX";
-			StartCoroutine(LevelSliderMove());
+			if (levelSliderRoutine != null) StopCoroutine(levelSliderRoutine);
+			levelSliderRoutine = LevelSliderMove();
+			StartCoroutine(levelSliderRoutine);
 
 		}
 		for (int i = 0; i < objs.Count; i++)
@@ -240,8 +242,9 @@ public class MainPanel : UIPanelDecorator
 		if (isreset || repoint)
 		{
 			repoint = false;
-			StopCoroutine(MoveNpcObj());
-			StartCoroutine(MoveNpcObj());
+			if (moveNpcRoutine != null) StopCoroutine(moveNpcRoutine);
+			moveNpcRoutine = MoveNpcObj();
+			StartCoroutine(moveNpcRoutine);
 		}
 
 		// A change of config name marks a level-up. Config ID 10 opens the victory panel.
@@ -355,6 +358,7 @@ public class MainPanel : UIPanelDecorator
 
 	public float moveTime = 1;
 	public AnimationCurve moveCurve;
+	IEnumerator moveNpcRoutine;
 	/// <summary>
 	/// Start positions and targets are snapshotted. Cards removed from objs during the move are
 	/// left alone, so their dismiss slide is not overridden.
@@ -416,6 +420,7 @@ public class MainPanel : UIPanelDecorator
 	public float levelSliderMoveTime = 1;
 	public AnimationCurve levelSliderCurve;
 	float levelSliderValue;
+	IEnumerator levelSliderRoutine;
 
 	#region 设置公司名字
 	public GameObject changeNamePanel;

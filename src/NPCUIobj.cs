@@ -232,10 +232,10 @@ public class NPCUIobj : MonoBehaviour
                 levelupTween.gameObject.SetActive(false);
             }, Timer.TimerType.GameTimeUpdate, 1);
         }
-        // Redraws on a new event entity, on every frame while time is 0, or when the success rate
-        // changed. _eventEntity is dereferenced here, so after the first refresh owner.eventEntity
-        // must never be null.
-        if (_eventEntity != owner.eventEntity || _eventEntity.time == 0 || _successrate != _eventEntity.endsuccessrate)
+        // Redraws on a new event entity, on every frame while time is 0 or the hero is Out, or when
+        // the success rate changed. _eventEntity is dereferenced here, so after the first refresh
+        // owner.eventEntity must never be null.
+        if (_eventEntity != owner.eventEntity || _eventEntity.time == 0 || _eventEntity.state == EventState.Out || _successrate != _eventEntity.endsuccessrate)
         {
             _eventEntity = owner.eventEntity;
             _successrate = _eventEntity.endsuccessrate;

@@ -175,10 +175,10 @@ public class ScrollEventObj : UIDragDropItem
     {
         base.OnDragDropRelease(surface);
         // A drop on the tagged event area of a hero card resolves to the NPCUIobj on its parent.
-        var item = surface.GetComponent<NPCUIobj>();
+        var item = surface != null ? surface.GetComponent<NPCUIobj>() : null;
         transform.parent = oldp;
         transform.localPosition = oldVec3;
-        if (surface.CompareTag("NpcEventObj"))
+        if (surface != null && surface.CompareTag("NpcEventObj"))
         {
             item = surface.transform.parent.GetComponent<NPCUIobj>();
         }

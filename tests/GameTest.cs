@@ -66,13 +66,13 @@ public abstract class GameTest
 
     protected NPCUIobj CardOf(NpcEntity hero) => Cards().Single(card => card.owner == hero);
 
-    /// <summary>Puts a card on the strip and drags it onto the hero's card.</summary>
+    /// <summary>Puts a card on the strip and drags it onto the hero's card, or with no hero onto empty space.</summary>
     protected void Drop(EventEntity entity, NpcEntity hero)
     {
         var info = new ScrollEventControler.ScrollEventInfo { EventEntity = entity };
         game.scrollEventControler.eventinfos.Add(info);
         main.UpdateFunction();
-        main.scrollEventPanel.objs.Single(o => o.info == info).DragOnto(CardOf(hero).gameObject);
+        main.scrollEventPanel.objs.Single(o => o.info == info).DragOnto(hero == null ? null : CardOf(hero).gameObject);
     }
 
     protected EventEntity Task(int level, int rare = 0, int maxTime = 2)

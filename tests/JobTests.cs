@@ -95,6 +95,9 @@ public class JobTests : GameTest
         NewRun();
         var hero = group.npcMap[0];
         hero._level = 30;
+        var missed = Task(1);
+        Drop(missed, null);
+        Assert.False(main.scrollEventPanel.objs.Single(o => o.info.EventEntity == missed).isDrag);
         Drop(Task(3, rare: 1), hero);
         var card = CardOf(hero);
         Assert.Equal("讨伐山贼", card.eventNameLabel.text);
@@ -260,6 +263,8 @@ public class JobTests : GameTest
         var other = group.npcMap[0];
         var item = UnityEngine.Object.FindObjectOfType<DestoryNpcUIObj>();
         var place = item.transform.localPosition;
+        item.DragOnto(null);
+        Assert.Contains(other, group.npcMap);
         item.DragOnto(CardOf(other).gameObject);
         Assert.DoesNotContain(other, group.npcMap);
         Assert.Equal(place, item.transform.localPosition);
