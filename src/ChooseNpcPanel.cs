@@ -45,7 +45,7 @@ public class ChooseNpcPanel : MonoBehaviour
 			ClickObj(heros[Random.Range(0, heros.Count)]);
 		}
 		// The clamp holds the slider at 0 once the time runs out.
-		slider.value = Mathf.Clamp(maxTime - time, 0, maxTime) / (float)maxTime;
+		slider.value = Mathf.Clamp(maxTime - time, 0, maxTime) / maxTime;
 	}
 
 	public void ClosePanel ()

@@ -118,8 +118,7 @@ public class MainPanel : UIPanelDecorator
 		// Progress is the fame in the config's effectPrestige tier divided by levelup. For
 		// example, 300 / 1200 = 0.25. A levelup of 0 marks the top level, shown as full with
 		// "MAX".
-		float useFloat = config.levelup > 0 ? (float)powerGroupEntity.fames[config.effectPrestige] / config.levelup : 1;
-		levelSlider.value = useFloat;
+		levelSlider.value = config.levelup > 0 ? (float)powerGroupEntity.fames[config.effectPrestige] / config.levelup : 1;
 		levelSliderLabel.text = config.levelup > 0 ? powerGroupEntity.fames[config.effectPrestige] + "/" + config.levelup : "MAX";
 
         InitNpcs();

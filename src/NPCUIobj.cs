@@ -349,7 +349,7 @@ public class NPCUIobj : MonoBehaviour
 
         // Progress is time over maxTime, clamped to 0..1; maxTime must be non-zero or the float
         // division gives NaN or infinity.
-        slider.value = Mathf.Clamp((float)_eventEntity.time / (float)_eventEntity.maxTime, 0f, 1f);
+        slider.value = Mathf.Clamp((float)_eventEntity.time / _eventEntity.maxTime, 0f, 1f);
         if (_eventEntity.state == EventState.Event || _eventEntity.state == EventState.Recruit)
         {
             // While time equals maxTime this runs on every refresh; rewardShown lets the particle

@@ -85,7 +85,7 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
             usingList.Add(newobj);
             return newobj;
         }
-        UISprite sprite = ((GameObject)(Instantiate(obj.gameObject, panel))).GetComponent<UISprite>();
+        UISprite sprite = Instantiate(obj.gameObject, panel).GetComponent<UISprite>();
         usingList.Add(sprite);
         return sprite;
     }
