@@ -57,7 +57,7 @@ public class MainPanel : UIPanelDecorator
 	/// </summary>
 	public void UpdateFunction()
 	{
-		scrollEventPanel.UpdateFunciton();
+		scrollEventPanel.UpdateFunction();
 		for (int i = 0; i < objs.Count; i++)
 		{
 			int time = objs[i].owner.eventEntity.time;
@@ -71,9 +71,9 @@ public class MainPanel : UIPanelDecorator
 	/// Only the first card with the guid is animated out. repoint makes the next TimeRun move the
 	/// remaining cards.
 	/// </summary>
-	void DestoryHero(object[] evnetobjs)
+	void DestoryHero(object[] args)
 	{
-		ulong guid = (ulong)evnetobjs[0];
+		ulong guid = (ulong)args[0];
 		for (int i = 0; i < objs.Count; i++)
 		{
 			if(objs[i].owner.guid== guid)
@@ -87,25 +87,25 @@ public class MainPanel : UIPanelDecorator
 	/// <summary>
 	/// A pooled card is reused if one exists. Otherwise a new one is instantiated.
 	/// </summary>
-	void AddHero(object[] evnetobjs)
+	void AddHero(object[] args)
 	{
-		NpcEntity npc = evnetobjs[0] as NpcEntity;
-		NPCUIobj objs;
+		NpcEntity npc = args[0] as NpcEntity;
+		NPCUIobj obj;
 		if (bufobjs.Count > 0)
 		{
-			objs = bufobjs[0];
+			obj = bufobjs[0];
 			bufobjs.RemoveAt(0);
 		}
 		else
 		{
-			objs = Instantiate(npcUIObj, grid.transform).GetComponent<NPCUIobj>();
+			obj = Instantiate(npcUIObj, grid.transform).GetComponent<NPCUIobj>();
 		}
-		objs.transform.parent = grid.transform;
-		objs.InitObj(npc);
-		this.objs.Add(objs);
+		obj.transform.parent = grid.transform;
+		obj.InitObj(npc);
+		objs.Add(obj);
 		// This is a two-column layout filled left to right. Count 1 goes to (0, 0), count 2 to
 		// (cellWidth, 0), and count 3 to (0, -cellHeight), because of integer division.
-		objs.transform.localPosition = new Vector3((1 - this.objs.Count % 2) * grid.cellWidth, -(this.objs.Count - 1) / 2 * grid.cellHeight);
+		obj.transform.localPosition = new Vector3((1 - objs.Count % 2) * grid.cellWidth, -(objs.Count - 1) / 2 * grid.cellHeight);
     }
 	public void InitPanel()
 	{
@@ -207,12 +207,12 @@ public class MainPanel : UIPanelDecorator
 		nameLabel.text = powerGroupEntity.groupName + "(" + powerGroupEntity.npcMap.Count + "/" + Utility.Singleton<ConfigDataManager>.Instance.GetConfigData<Excel2Json.LevelAttributeConfig>(powerGroupEntity.groupLevel).heroCount + ")";
 		timeLabel.text = GlobleHelper.ToTimeString(GameControler.Instance.gameTime);
 		Excel2Json.LevelAttributeConfig config = Utility.Singleton<ConfigDataManager>.Instance.GetConfigData<Excel2Json.LevelAttributeConfig>(powerGroupEntity.groupLevel);
-		float useFloat = config.levelup > 0 ? (float)powerGroupEntity.fames[config.effectPrestige] / config.levelup : 1;
+		float progress = config.levelup > 0 ? (float)powerGroupEntity.fames[config.effectPrestige] / config.levelup : 1;
 		// The slider animates only when the ratio moves by more than 0.0001, so routine ticks do
 		// not restart the coroutine.
-		if (Mathf.Abs(useFloat - levelSliderValue) > 0.0001f)
+		if (Mathf.Abs(progress - levelSliderValue) > 0.0001f)
         {
-			levelSliderValue = useFloat;
+			levelSliderValue = progress;
 			levelSliderLabel.text = config.levelup > 0 ? powerGroupEntity.fames[config.effectPrestige] + "/" + config.levelup : "MAX";
 			if (levelSliderRoutine != null) StopCoroutine(levelSliderRoutine);
 			levelSliderRoutine = LevelSliderMove();
@@ -277,19 +277,19 @@ public class MainPanel : UIPanelDecorator
 		for (int i = 0; i < showList.Count; i++)
 		{
 
-            NPCUIobj objs;
+            NPCUIobj obj;
             if (bufobjs.Count > 0)
             {
-                objs = bufobjs[0];
+                obj = bufobjs[0];
                 bufobjs.RemoveAt(0);
             }
             else
 			{
-                objs = Instantiate(npcUIObj, grid.transform).GetComponent<NPCUIobj>();
+                obj = Instantiate(npcUIObj, grid.transform).GetComponent<NPCUIobj>();
 			}
-			objs.transform.parent = this.grid.transform;
-			objs.InitObj(showList[i]);
-			this.objs.Add(objs);
+			obj.transform.parent = this.grid.transform;
+			obj.InitObj(showList[i]);
+			objs.Add(obj);
 		}
 		grid.Reposition();
 	}
@@ -364,25 +364,25 @@ public class MainPanel : UIPanelDecorator
 	/// </summary>
 	IEnumerator MoveNpcObj()
 	{
-		List<NPCUIobj> bufobjs = new List<NPCUIobj>(this.objs);
+		List<NPCUIobj> movingObjs = new List<NPCUIobj>(objs);
 		List<Vector3> startvecList = new List<Vector3>();
 		List<Vector3> moveVecList = new List<Vector3>();
-		for (int i = 0; i < bufobjs.Count; i++)
+		for (int i = 0; i < movingObjs.Count; i++)
 		{
-			startvecList.Add(bufobjs[i].transform.localPosition);
+			startvecList.Add(movingObjs[i].transform.localPosition);
 			// The target is column i % 2 and row i / 2. For example, index 3 goes to (cellWidth,
 			// -cellHeight).
-			moveVecList.Add(new Vector3(i % 2 * grid.cellWidth, -(i / 2) * grid.cellHeight) - bufobjs[i].transform.localPosition);
+			moveVecList.Add(new Vector3(i % 2 * grid.cellWidth, -(i / 2) * grid.cellHeight) - movingObjs[i].transform.localPosition);
 		}
 		float time = 0;
 		while (true)
 		{
 			time += Time.deltaTime;
-			for (int i = 0; i < bufobjs.Count; i++)
+			for (int i = 0; i < movingObjs.Count; i++)
 			{
-				if (objs.Contains(bufobjs[i]))
+				if (objs.Contains(movingObjs[i]))
 				{
-					bufobjs[i].transform.localPosition = moveCurve.Evaluate(time / moveTime) * moveVecList[i] + startvecList[i];
+					movingObjs[i].transform.localPosition = moveCurve.Evaluate(time / moveTime) * moveVecList[i] + startvecList[i];
 				}
 
 			}

@@ -70,10 +70,10 @@ public class SrollEventPanel : MonoBehaviour
     public void InitPanel()
     {
         foreach (var obj in objs.ToArray()) RemoveObj(obj.info);
-        UpdateFunciton();
+        UpdateFunction();
     }
 
-    public void UpdateFunciton()
+    public void UpdateFunction()
     {
         var infos = GameControler.Instance.scrollEventControler.eventinfos;
         foreach (var obj in objs.ToArray())
