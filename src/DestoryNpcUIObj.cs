@@ -2,16 +2,16 @@ using UnityEngine;
 
 public class DestoryNpcUIObj : UIDragDropItem
 {
-	Transform oldp;
-	Vector3 oldVec3;
+	Transform oldParent;
+	Vector3 oldPosition;
 	/// <summary>
 	/// The parent and local position are saved so the item always snaps back on release, whether or
 	/// not the drop dismisses a character.
 	/// </summary>
 	protected override void OnDragStart ()
 	{
-		oldp = transform.parent;
-		oldVec3 = transform.localPosition;
+		oldParent = transform.parent;
+		oldPosition = transform.localPosition;
 		base.OnDragStart();
 
 	}
@@ -19,12 +19,12 @@ public class DestoryNpcUIObj : UIDragDropItem
 	{
 		base.OnDragDropRelease(surface);
 		NPCUIobj npcUi = surface != null ? surface.GetComponent<NPCUIobj>() : null;
-		transform.parent = oldp;
-		transform.localPosition = oldVec3;
-		PowerGroupEntity gourp = GameControler.Instance.playerGourp;
+		transform.parent = oldParent;
+		transform.localPosition = oldPosition;
+		PowerGroupEntity group = GameControler.Instance.playerGourp;
 		// Only a character still in the player's npcMap is dismissed. These are the same steps as
 		// NpcInfoPanel.Click_Destory.
-		if (npcUi != null && gourp.npcMap.Contains(npcUi.owner))
+		if (npcUi != null && group.npcMap.Contains(npcUi.owner))
 		{
 			npcUi.owner.endTime = GameControler.Instance.gameTime;
 			GameControler.Instance.playerGourp.removedNpcData.Add(npcUi.owner);

@@ -20,7 +20,7 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
     private Vector3 endPoint;
 
     private List<UISprite> usingList = new List<UISprite>();
-    private List<UISprite> poorList = new List<UISprite>();
+    private List<UISprite> poolList = new List<UISprite>();
 
     /// <summary>
     /// The callback is passed to every particle, so it runs once per particle, count times in
@@ -78,10 +78,10 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
     {
         // A reused sprite is kept under its original parent; only new ones are instantiated under
         // panel, and Boom reparents both.
-        if(poorList.Count > 0)
+        if(poolList.Count > 0)
         {
-            UISprite newobj = poorList[0];
-            poorList.RemoveAt(0);
+            UISprite newobj = poolList[0];
+            poolList.RemoveAt(0);
             usingList.Add(newobj);
             return newobj;
         }
@@ -147,6 +147,6 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
         // needs a new position.
         obj.transform.position = Vector3.one * 10000;
         usingList.Remove(sprite);
-        poorList.Add(sprite);
+        poolList.Add(sprite);
     }
 }

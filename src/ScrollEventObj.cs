@@ -22,8 +22,8 @@ public class ScrollEventObj : UIDragDropItem
     public bool isDrag;
     public ScrollEventControler.ScrollEventInfo info;
 
-    private Transform oldp;
-    private Vector3 oldVec3;
+    private Transform oldParent;
+    private Vector3 oldPosition;
 
     public void InitObj(ScrollEventControler.ScrollEventInfo info)
     {
@@ -165,8 +165,8 @@ public class ScrollEventObj : UIDragDropItem
     /// </summary>
     protected override void OnDragStart()
     {
-        oldp = transform.parent;
-        oldVec3 = transform.localPosition;
+        oldParent = transform.parent;
+        oldPosition = transform.localPosition;
         isDrag = true;
         base.OnDragStart();
     }
@@ -176,8 +176,8 @@ public class ScrollEventObj : UIDragDropItem
         base.OnDragDropRelease(surface);
         // A drop on the tagged event area of a hero card resolves to the NPCUIobj on its parent.
         var item = surface != null ? surface.GetComponent<NPCUIobj>() : null;
-        transform.parent = oldp;
-        transform.localPosition = oldVec3;
+        transform.parent = oldParent;
+        transform.localPosition = oldPosition;
         if (surface != null && surface.CompareTag("NpcEventObj"))
         {
             item = surface.transform.parent.GetComponent<NPCUIobj>();
